@@ -78,9 +78,9 @@ namespace rowChan {
 			/* 
 			 * RegSetValueEx
 			 */
-			byte[] byData = System.Text.Encoding.Unicode.GetBytes(value);
-			// Type 1 is REG_SZ; the length is the UTF-16 byte count with no terminating null, e.g.
-			// "abc" gives 6.
+			byte[] byData = System.Text.Encoding.Unicode.GetBytes(value + "\0");
+			// Type 1 is REG_SZ; the length is the UTF-16 byte count with the terminating null, e.g.
+			// "abc" gives 8.
 			res = RegSetValueEx(subKey, entry, 0, 1, byData, (uint)byData.Length);
 			// Returning here skips RegCloseKey, so the opened key handle stays open.
 			if( res != 0 ) {
