@@ -51,10 +51,10 @@ namespace rowChan {
 		/// <summary>
 		/// Predefined root key handles, e.g. 2147483648 is 0x80000000 for HKEY_CLASSES_ROOT.
 		/// </summary>
-		public static nuint HKCR = (unchecked((nuint)2147483648));
-		public static nuint HKCU = (unchecked((nuint)2147483649));
-		public static nuint HKLM = (unchecked((nuint)2147483650));
-		public static nuint HKU  = (unchecked((nuint)2147483651));
+		public static nuint HKCR = 2147483648;
+		public static nuint HKCU = 2147483649;
+		public static nuint HKLM = 2147483650;
+		public static nuint HKU  = 2147483651;
 
 		public TRegistry() {
 		}
@@ -65,7 +65,7 @@ namespace rowChan {
 		/// </summary>
 		public static bool WriteProfileString(nuint hKey, string keyName, string entry, string value){
 			nint subKey = System.IntPtr.Zero;
-			RegistryDispositionValue regRes = (RegistryDispositionValue)0;
+			RegistryDispositionValue regRes = 0;
 
 			/*
 			 * RegCreateKeyEx
